@@ -66,8 +66,8 @@ public class HpScript : MonoBehaviour
             Destroy(gameObject);
         }
 
-        // Destroy takes effect at the end of the frame, so the Turret can still be found here.
-        Turret turret = GetComponent<Turret>();
+        // Destroy takes effect at the end of the frame, so the turret can still be found here.
+        LittleTurret turret = GetComponent<LittleTurret>();
         if (turret!=null)
         {
             turret.Boom();
@@ -86,7 +86,8 @@ public class HpScript : MonoBehaviour
     {
         if (showHPInterface)
         {
-            GUI.DrawTexture(new Rect(Screen.width + 20, Screen.height - 60, 100, 40), HpEmpty);
+            GUI.DrawTexture(new Rect(Screen.width - 120, Screen.height - 60, 100, 40), HpEmpty);
+            GUI.DrawTexture(new Rect(Screen.width - 120, Screen.height - 60, 100 * currentHP / maxHP, 40), HpFull);
         }
     }
 }

@@ -57,6 +57,11 @@ public class LittleTurret : MonoBehaviour
         active = newState;
     }
 
+    public void Boom()
+    {
+        Activate(false);
+    }
+
     void Wander()
     {
         Vector3 wanderDir = wanderingTargets[wanderingInd].transform.position - transform.position;
@@ -103,6 +108,8 @@ public class LittleTurret : MonoBehaviour
 
     void Update()
     {
+        if (!active)
+            return;
         LookForAlice();
         // wander is true while Alice is visible, and that state fires; otherwise the turret
         // patrols.

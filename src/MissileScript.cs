@@ -52,6 +52,8 @@ public class MissileScript : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D coll)
     {
+        Explode(transform.position, explosionPower, explosionRange);
+        Destroy(gameObject);
     }
 
     public void Explode(Vector3 position, float power, float range)
