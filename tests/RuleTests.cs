@@ -46,8 +46,7 @@ public class RuleTests
 		Play(1);
 		Play(10, At("Crate2"), 0f, "GravityPull");
 		Assert.Equal(1, Logged("spawn PullFire"));
-		Play(1);
-		Play(50);
+		Play(51);
 		Play(2, At("Crate2"), 0f, "GravityPull");
 		Assert.Equal(2, Logged("spawn PullFire"));
 

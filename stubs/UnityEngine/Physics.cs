@@ -216,13 +216,14 @@ namespace UnityEngine
 			}
 
 			List<Collider2D> colliders = Host.Live<Collider2D>();
+			List<Rigidbody2D> owners = colliders.ConvertAll(c => c.body);
 			var entered = new List<(Collider2D a, Collider2D b, Vector2 relativeVelocity)>();
 			for (int pass = 0; pass < 3; ++pass)
 				for (int i = 0; i < colliders.Count; ++i)
 					for (int j = i + 1; j < colliders.Count; ++j)
 					{
 						Collider2D a = colliders[i], c = colliders[j];
-						Rigidbody2D ba = a.body, bc = c.body;
+						Rigidbody2D ba = owners[i], bc = owners[j];
 						if (ba == bc) continue;
 						Bounds A = a.bounds, C = c.bounds;
 						float ox = Overlap(A, C, 0), oy = Overlap(A, C, 1);
@@ -251,8 +252,10 @@ namespace UnityEngine
 				for (int j = i + 1; j < colliders.Count; ++j)
 				{
 					Collider2D a = colliders[i], c = colliders[j];
-					Rigidbody2D ba = a.body, bc = c.body;
-					if (ba == bc || Overlap(a.bounds, c.bounds, 0) < -touch || Overlap(a.bounds, c.bounds, 1) < -touch) continue;
+					Rigidbody2D ba = owners[i], bc = owners[j];
+					if (ba == bc) continue;
+					Bounds A = a.bounds, C = c.bounds;
+					if (Overlap(A, C, 0) < -touch || Overlap(A, C, 1) < -touch) continue;
 					Vector2 va = ba ? ba.velocity : Vector2.zero, vc = bc ? bc.velocity : Vector2.zero;
 					touching.Add((a, c));
 					touching.Add((c, a));
