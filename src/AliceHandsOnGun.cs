@@ -90,10 +90,9 @@ public class AliceHandsOnGun : MonoBehaviour
 
 				// Высчитывание разделяющего поворота между рук
 				// относительно системы координат Алисы.
-				rotationVector.z = Mathf.Atan2(mousePosVect.y, mousePosVect.x) * Mathf.Rad2Deg
-					- ((mousePosVect.x < 0) ? 180 : 0);
-				// Subtracting 180 when the cursor is on the left keeps the angle near zero,
-				// because the parent's negative x scale already mirrors the hands.
+				rotationVector.z = Mathf.Atan2(mousePosVect.y, Mathf.Abs(mousePosVect.x)) * Mathf.Rad2Deg;
+				// On the left the angle is taken to the cursor's mirror image, because the
+				// parent's negative x scale already mirrors the hands.
 				transform.rotation = Quaternion.Euler(rotationVector);
 			}
 		}

@@ -65,8 +65,8 @@ public class Chronosphere : MonoBehaviour
 		for (int i = 0; i < affectedBodies.Count; ++i)
 		{
 			var body = affectedBodies[i];
-			// Если тело вышло за радиус, то восстанавливаем его состояние и убираем из списка
-			if ((pos - body.worldCenterOfMass).magnitude > radius)
+			// Если тело уничтожено или вышло за радиус, то восстанавливаем его состояние и убираем из списка
+			if (!body || (pos - body.worldCenterOfMass).magnitude > radius)
 			{
 				RestoreAffectedBody(body);
 				affectedBodies.Remove(body);

@@ -34,8 +34,8 @@ public class Explosion : MonoBehaviour
 			if (hp != null) {
 				// Damage falls linearly with the distance to the transform's pivot, e.g. full at 0
 				// and half at explosionRange/2. A collider whose pivot lies beyond the range gets
-				// a negative amount.
-				hp.TakeDamage(explosionDamage * (1 - distance / explosionRange));
+				// none.
+				hp.TakeDamage(explosionDamage * Mathf.Max(0, 1 - distance / explosionRange));
 			}
 
 			// Наносим импульс силы в нужном направлении
@@ -43,7 +43,7 @@ public class Explosion : MonoBehaviour
 			if (rb != null) {
 				// The impulse uses the same falloff as the damage; a body with several colliders
 				// is pushed once for each of its colliders.
-				rb.AddForce(((hit.transform.position-pos).normalized)*explosionPower*(1-distance/explosionRange), ForceMode2D.Impulse);
+				rb.AddForce(((hit.transform.position-pos).normalized)*explosionPower*Mathf.Max(0, 1-distance/explosionRange), ForceMode2D.Impulse);
 			}
         }
     }

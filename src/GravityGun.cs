@@ -142,9 +142,9 @@ public class GravityGun : MonoBehaviour {
                     playingEffects.Add(gameObject);
                     multipleAudioSources.Play(pushFireFullyChargedSound, soundsVolume);
 
-                    // A mirrored player (negative x scale) turns the ripple half a turn. Adding or
-                    // subtracting 180 gives the same direction.
-                    float rippleAngle = aliceHandsOnGun.GetHandsAngle() +
+                    // A mirrored player (negative x scale) mirrors the hands' angle: it is negated
+                    // and turned half a turn. Adding or subtracting 180 gives the same direction.
+                    float rippleAngle = aliceHandsOnGun.GetHandsAngle() * player.transform.localScale.x +
                         (player.transform.localScale.x < 0 ? 180.0f : 0);
                     rippleEffectRenderer.MakeWave(muzzleEnding.transform.position, rippleAngle);
                 }
@@ -153,7 +153,7 @@ public class GravityGun : MonoBehaviour {
                 playingEffects.Add(gameObject);
                 multipleAudioSources.Play(pushFireSound, soundsVolume);
 
-                float rippleAngle = aliceHandsOnGun.GetHandsAngle() -
+                float rippleAngle = aliceHandsOnGun.GetHandsAngle() * player.transform.localScale.x -
                     (player.transform.localScale.x < 0 ? 180.0f : 0);
                 rippleEffectRenderer.MakeWave(muzzleEnding.transform.position, rippleAngle);
             }
@@ -347,7 +347,10 @@ public class GravityGun : MonoBehaviour {
                             // no reverse force is applied.
                             TargetJoint2D newFixateJoint = playerRigidBody.gameObject.AddComponent<TargetJoint2D>();
                             newFixateJoint.autoConfigureTarget = false;
-                            newFixateJoint.anchor = muzzleEndingPosition - playerPosition;
+                            // The anchor is local to the player, so it is mirrored as the hold's is.
+                            Vector2 fixateAnchor = muzzleEndingPosition - playerPosition;
+                            fixateAnchor.x *= player.localScale.x;
+                            newFixateJoint.anchor = fixateAnchor;
                             newFixateJoint.target = hitResult.point;
                             newFixateJoint.maxForce = pullFixateJointForce;
                             newFixateJoint.dampingRatio = 1.0f;
@@ -367,8 +370,10 @@ public class GravityGun : MonoBehaviour {
 
                             DistanceJoint2D newFixateJoint = playerRigidBody.gameObject.AddComponent<DistanceJoint2D>();
                             newFixateJoint.connectedBody = rigidBody;
-                            newFixateJoint.anchor = muzzleEndingPosition - playerPosition;
-                            newFixateJoint.connectedAnchor = hitResult.point - (Vector2)rigidBody.transform.position;
+                            Vector2 fixateAnchor = muzzleEndingPosition - playerPosition;
+                            fixateAnchor.x *= player.localScale.x;
+                            newFixateJoint.anchor = fixateAnchor;
+                            newFixateJoint.connectedAnchor = rigidBody.transform.InverseTransformPoint(hitResult.point);
                             newFixateJoint.autoConfigureDistance = false;
                             newFixateJoint.distance = 0.0f;
                             // Going over this force breaks the joint.

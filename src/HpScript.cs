@@ -24,8 +24,10 @@ public class HpScript : MonoBehaviour
 
     public void TakeDamage(float dmg)
     {
+        // Death comes once, when the HP first reaches zero.
+        bool wasAlive = currentHP > 0;
         currentHP -= dmg;
-        if (currentHP <= 0)
+        if (wasAlive && currentHP <= 0)
         {
             Death();
         }

@@ -129,7 +129,7 @@ public class LittleTurret : MonoBehaviour
         // The ray starts 10 units out along the direction to Alice. The masks are summed as ints,
         // which equals combining them only when they share no layer.
         RaycastHit2D raycastHit2D = Physics2D.Raycast(transform.position + directionToAlice * 10, directionToAlice * 2, 1000, playerMask + structuralObjectsMask);
-        if (raycastHit2D.collider.gameObject.name == "Alice")
+        if (raycastHit2D.collider != null && raycastHit2D.collider.gameObject.name == "Alice")
         {
             wander = true;
         } 
@@ -158,7 +158,8 @@ public class LittleTurret : MonoBehaviour
         laserSprite.color = new Color(1, 0, 0, Mathf.Pow(reloadProcess / 1.3f, 2));
         var RaycastV = Vector3.zero;
         RaycastHit2D hit = Physics2D.Linecast(transform.position + orientation * 10, transform.position + orientation * 100000, physicalObjectsLayerMask + playerMask + structuralObjectsMask);
-        RaycastV = new Vector3(hit.point.x, hit.point.y, 0);
+        // A beam that hits nothing runs to the end of the line.
+        RaycastV = hit.collider != null ? new Vector3(hit.point.x, hit.point.y, 0) : transform.position + orientation * 100000;
         // Places the beam sprite midway between the turret and the hit point, stretched with the
         // distance.
         laserSight.transform.SetPositionAndRotation((RaycastV + transform.position) / 2, Quaternion.LookRotation(Vector3.forward, orientation));
@@ -174,6 +175,7 @@ public class LittleTurret : MonoBehaviour
             var shotDirection = orient + randv;
             var forceV = new Vector2((shotDirection * shotForce).x, (shotDirection * shotForce).y);
             var hits = Physics2D.LinecastAll(transform.position + shotDirection * 10, transform.position + shotDirection * 1000, physicalObjectsLayerMask + playerMask + structuralObjectsMask);
+            if (hits.Length > 0)
             {
                 // LinecastAll orders hits by distance, so this is the nearest one.
                 var hit = hits[0];

@@ -70,7 +70,7 @@ public class MissileScript : MonoBehaviour
                 float distance = (c.transform.position - position).magnitude;
                 // Falloff is linear: range 10, distance 4 gives 0.6 × power. A body at the exact
                 // center gets no push.
-                rb.AddForce((c.transform.position - position).normalized * power * (1f - distance / range), ForceMode2D.Impulse);
+                rb.AddForce((c.transform.position - position).normalized * power * Mathf.Max(0f, 1f - distance / range), ForceMode2D.Impulse);
 
             }
 

@@ -72,6 +72,11 @@ public class JobTests
 		Assert.InRange(hands.GetHandsAngle(), 40f, 50f);
 		Play(10, right, 1f);
 		Assert.Equal(1f, HandsOffset.x);
+
+		// On the left the mirrored gun points up-left too.
+		Play(2, new Vector2(-100f, 100f));
+		Transform handsTransform = Hero.transform.Find("Hands");
+		Assert.True(handsTransform.Find("GravityGun").Find("MuzzleEnding").position.y > handsTransform.position.y + 5f);
 	}
 
 	[Fact]
@@ -122,6 +127,13 @@ public class JobTests
 		Assert.Equal("Hang", Clip);
 		Play(2, new Vector2(20f, 40f));
 		Assert.Null(Hero.GetComponent<TargetJoint2D>());
+
+		// Facing left, the muzzle is pinned at the hit point as well.
+		Load();
+		Body("Alice").position = new Vector2(-210f, 20f);
+		Play(5, new Vector2(-20f, 40f), 0f, "GravityPull");
+		Vector2 muzzle = Hero.transform.Find("Hands").Find("GravityGun").Find("MuzzleEnding").position;
+		Assert.InRange(muzzle.x - Hero.GetComponent<TargetJoint2D>().target.x, -1f, 1f);
 	}
 
 	[Fact]
@@ -168,7 +180,7 @@ public class JobTests
 		Body("Barrel").velocity = new Vector2(-300f, 0f);
 		Play(5);
 		Assert.Null(GameObject.Find("Barrel"));
-		Assert.True(Logged("spawn Explosion") >= 1);
+		Assert.Equal(1, Logged("spawn Explosion"));
 
 		Health("Turret").TakeDamage(30f);
 		Assert.False(GameObject.Find("Turret").GetComponent<LittleTurret>().active);
@@ -200,6 +212,15 @@ public class JobTests
 		Play(100);
 		Assert.True(Logged("spawn Bullet") >= 12);
 		Assert.True(Hp("Alice") < 90f);
+
+		// Above the turret, with no ceiling behind Alice, the shots that miss her reach no collider.
+		Load();
+		Object.Destroy(GameObject.Find("Ceiling"));
+		Body("Alice").gravityScale = 0f;
+		Body("Alice").position = new Vector2(430f, 350f);
+		Play(400);
+		Assert.Equal(0, Logged("exception"));
+		Assert.True(Logged("spawn Bullet") > 0);
 	}
 
 	[Fact]

@@ -68,6 +68,11 @@ public class RuleTests
 		Body("Crate1").position = new Vector2(250f, 8f);
 		Play(2);
 		Assert.Equal((1f, 1f, 3f), (Body("Crate1").mass, Body("Crate1").gravityScale, Body("Crate1").drag));
+
+		// A body destroyed inside the sphere is let go.
+		Object.Destroy(GameObject.Find("Crate2"));
+		Play(2);
+		Assert.Equal(0, Logged("exception"));
 	}
 
 	[Fact]

@@ -136,6 +136,7 @@ namespace UnityEngine
 
 		public static float Abs(float f) => MathF.Abs(f);
 		public static float Min(float a, float b) => MathF.Min(a, b);
+		public static float Max(float a, float b) => MathF.Max(a, b);
 		public static float Pow(float f, float p) => MathF.Pow(f, p);
 		public static float Sign(float f) => f >= 0f ? 1f : -1f;
 		public static float Atan2(float y, float x) => MathF.Atan2(y, x);

@@ -137,7 +137,8 @@ namespace UnityEngine
 		internal bool started;
 
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
-		public Transform transform => gameObject.transform;
+		/// <summary>Throws once the component is destroyed, as the engine's missing reference does.</summary>
+		public Transform transform => destroyed ? throw new System.InvalidOperationException(GetType().Name + " has been destroyed") : gameObject.transform;
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
