@@ -184,6 +184,14 @@ namespace UnityEngine
 			? MathF.Min(a.max.x, b.max.x) - MathF.Max(a.min.x, b.min.x)
 			: MathF.Min(a.max.y, b.max.y) - MathF.Max(a.min.y, b.min.y);
 
+		/// <summary>Each pair of colliders on different bodies, with their bodies.</summary>
+		static IEnumerable<(Collider2D a, Collider2D c, Rigidbody2D ba, Rigidbody2D bc)> Pairs(List<Collider2D> colliders, List<Rigidbody2D> owners)
+		{
+			for (int i = 0; i < colliders.Count; ++i)
+				for (int j = i + 1; j < colliders.Count; ++j)
+					if (owners[i] != owners[j]) yield return (colliders[i], colliders[j], owners[i], owners[j]);
+		}
+
 		/// <summary>One fixed step: forces, joints, pushing out of overlaps, contacts and collision messages.</summary>
 		internal static void Step(float dt)
 		{
@@ -219,49 +227,41 @@ namespace UnityEngine
 			List<Rigidbody2D> owners = colliders.ConvertAll(c => c.body);
 			var entered = new List<(Collider2D a, Collider2D b, Vector2 relativeVelocity)>();
 			for (int pass = 0; pass < 3; ++pass)
-				for (int i = 0; i < colliders.Count; ++i)
-					for (int j = i + 1; j < colliders.Count; ++j)
-					{
-						Collider2D a = colliders[i], c = colliders[j];
-						Rigidbody2D ba = owners[i], bc = owners[j];
-						if (ba == bc) continue;
-						Bounds A = a.bounds, C = c.bounds;
-						float ox = Overlap(A, C, 0), oy = Overlap(A, C, 1);
-						if (ox <= 0f || oy <= 0f) continue;
-						Vector2 va = ba ? ba.velocity : Vector2.zero, vc = bc ? bc.velocity : Vector2.zero;
-						if (pass == 0 && !touching.Contains((a, c))) entered.Add((a, c, vc - va));
+				foreach (var (a, c, ba, bc) in Pairs(colliders, owners))
+				{
+					Bounds A = a.bounds, C = c.bounds;
+					float ox = Overlap(A, C, 0), oy = Overlap(A, C, 1);
+					if (ox <= 0f || oy <= 0f) continue;
+					Vector2 va = ba ? ba.velocity : Vector2.zero, vc = bc ? bc.velocity : Vector2.zero;
+					if (pass == 0 && !touching.Contains((a, c))) entered.Add((a, c, vc - va));
 
-						// Pushed apart along the axis of least overlap, each in proportion to the other's mass.
-						Vector2 n = ox < oy ? new Vector2(A.center.x >= C.center.x ? 1f : -1f, 0f) : new Vector2(0f, A.center.y >= C.center.y ? 1f : -1f);
-						float shareA = !ba ? 0f : !bc ? 1f : bc.mass / (ba.mass + bc.mass);
-						float depth = MathF.Min(ox, oy);
-						if (ba) ba.position += n * depth * shareA;
-						if (bc) bc.position -= n * depth * (1f - shareA);
+					// Pushed apart along the axis of least overlap, each in proportion to the other's mass.
+					Vector2 n = ox < oy ? new Vector2(A.center.x >= C.center.x ? 1f : -1f, 0f) : new Vector2(0f, A.center.y >= C.center.y ? 1f : -1f);
+					float shareA = !ba ? 0f : !bc ? 1f : bc.mass / (ba.mass + bc.mass);
+					float depth = MathF.Min(ox, oy);
+					if (ba) ba.position += n * depth * shareA;
+					if (bc) bc.position -= n * depth * (1f - shareA);
 
-						// Both stop along that axis: a static side stops the body, two bodies share their momentum.
-						float na = Vector2.Dot(va, n), nc = Vector2.Dot(vc, n);
-						if (na - nc >= 0f) continue;
-						float common = !ba ? 0f : !bc ? 0f : (ba.mass * na + bc.mass * nc) / (ba.mass + bc.mass);
-						if (ba) ba.velocity += n * (common - na);
-						if (bc) bc.velocity += n * (common - nc);
-					}
+					// Both stop along that axis: a static side stops the body, two bodies share their momentum.
+					float na = Vector2.Dot(va, n), nc = Vector2.Dot(vc, n);
+					if (na - nc >= 0f) continue;
+					float common = !ba ? 0f : !bc ? 0f : (ba.mass * na + bc.mass * nc) / (ba.mass + bc.mass);
+					if (ba) ba.velocity += n * (common - na);
+					if (bc) bc.velocity += n * (common - nc);
+				}
 
 			touching.Clear();
 			foreach (Collider2D c in colliders) c.contacts = new List<(Collider2D, Vector2)>();
-			for (int i = 0; i < colliders.Count; ++i)
-				for (int j = i + 1; j < colliders.Count; ++j)
-				{
-					Collider2D a = colliders[i], c = colliders[j];
-					Rigidbody2D ba = owners[i], bc = owners[j];
-					if (ba == bc) continue;
-					Bounds A = a.bounds, C = c.bounds;
-					if (Overlap(A, C, 0) < -touch || Overlap(A, C, 1) < -touch) continue;
-					Vector2 va = ba ? ba.velocity : Vector2.zero, vc = bc ? bc.velocity : Vector2.zero;
-					touching.Add((a, c));
-					touching.Add((c, a));
-					a.contacts.Add((c, vc - va));
-					c.contacts.Add((a, va - vc));
-				}
+			foreach (var (a, c, ba, bc) in Pairs(colliders, owners))
+			{
+				Bounds A = a.bounds, C = c.bounds;
+				if (Overlap(A, C, 0) < -touch || Overlap(A, C, 1) < -touch) continue;
+				Vector2 va = ba ? ba.velocity : Vector2.zero, vc = bc ? bc.velocity : Vector2.zero;
+				touching.Add((a, c));
+				touching.Add((c, a));
+				a.contacts.Add((c, vc - va));
+				c.contacts.Add((a, va - vc));
+			}
 
 			foreach (var (a, c, relativeVelocity) in entered)
 			{
