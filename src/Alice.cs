@@ -473,11 +473,11 @@ public class Alice : MonoBehaviour
 					}
 				}
 			}
-			float heightVelAbs = Mathf.Abs(maxHVelocity);
+			float maxHVelocityAbs = Mathf.Abs(maxHVelocity);
 
 			// Below runAnimMinHorizontalVelocity the hero counts as standing, so small sliding
 			// does not start the run animation.
-			if (heightVelAbs > runAnimMinHorizontalVelocity) {
+			if (maxHVelocityAbs > runAnimMinHorizontalVelocity) {
 
 				// Принятие решения, что воспроизводить: нормальную анимацию бега
 				// или же анимацию движения спиной вперёд.
@@ -501,12 +501,12 @@ public class Alice : MonoBehaviour
 				if (animator.IsPlaying(runClip)) {
 					// Playback rate grows linearly with speed; for example, at 200 units/s, a 12
 					// fps clip and factor 0.01 it plays at 24 fps.
-					animator.ClipFps = heightVelAbs * runClip.fps * runWalkAnimFPSFactor;
+					animator.ClipFps = maxHVelocityAbs * runClip.fps * runWalkAnimFPSFactor;
 				
 				// Установка скорости воспроизведения анимации в зависимости от
 				// скорости передвижения Алисы по горизонтали.
 				} else if (animator.IsPlaying(backpedalClip)) {
-					animator.ClipFps = heightVelAbs * backpedalClip.fps * runWalkAnimFPSFactor;
+					animator.ClipFps = maxHVelocityAbs * backpedalClip.fps * runWalkAnimFPSFactor;
 				}
 
 			} else if (! isLanding) {

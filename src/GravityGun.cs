@@ -138,8 +138,8 @@ public class GravityGun : MonoBehaviour {
 
             if (Mathf.Abs(pushForceFinal - pushForceMax) < 0.001f) {
                 if (pushFireFullyChargedEffect != null) {
-                    GameObject gameObject = Instantiate(pushFireFullyChargedEffect, muzzleEnding, false);
-                    playingEffects.Add(gameObject);
+                    GameObject fireEffect = Instantiate(pushFireFullyChargedEffect, muzzleEnding, false);
+                    playingEffects.Add(fireEffect);
                     multipleAudioSources.Play(pushFireFullyChargedSound, soundsVolume);
 
                     // A mirrored player (negative x scale) mirrors the hands' angle: it is negated
@@ -149,8 +149,8 @@ public class GravityGun : MonoBehaviour {
                     rippleEffectRenderer.MakeWave(muzzleEnding.transform.position, rippleAngle);
                 }
             } else if (pushFireEffect != null) {
-                GameObject gameObject = Instantiate(pushFireEffect, muzzleEnding, false);
-                playingEffects.Add(gameObject);
+                GameObject fireEffect = Instantiate(pushFireEffect, muzzleEnding, false);
+                playingEffects.Add(fireEffect);
                 multipleAudioSources.Play(pushFireSound, soundsVolume);
 
                 float rippleAngle = aliceHandsOnGun.GetHandsAngle() * player.transform.localScale.x -

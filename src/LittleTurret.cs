@@ -15,7 +15,7 @@ public class LittleTurret : MonoBehaviour
     public float wanderingForce;
     public float wanderingNextTargetDistance;
     private int wanderingInd;
-    private bool wander = true;
+    private bool aliceInSight = true;
     public bool active = true;
 
     public LayerMask physicalObjectsLayerMask;
@@ -111,9 +111,8 @@ public class LittleTurret : MonoBehaviour
         if (!active)
             return;
         LookForAlice();
-        // wander is true while Alice is visible, and that state fires; otherwise the turret
-        // patrols.
-        if (wander)
+        // The turret fires while Alice is in sight; otherwise it patrols.
+        if (aliceInSight)
         {
             Operate();
         } else
@@ -131,11 +130,11 @@ public class LittleTurret : MonoBehaviour
         RaycastHit2D raycastHit2D = Physics2D.Raycast(transform.position + directionToAlice * 10, directionToAlice * 2, 1000, playerMask + structuralObjectsMask);
         if (raycastHit2D.collider != null && raycastHit2D.collider.gameObject.name == "Alice")
         {
-            wander = true;
+            aliceInSight = true;
         } 
         else
         {
-            wander = false;
+            aliceInSight = false;
             reloadProcess = 0;
         }
     }
