@@ -316,7 +316,7 @@ public class GravityGun : MonoBehaviour {
             // Results come ordered by distance from the gun to the cursor.
             RaycastHit2D[] hitResults = Physics2D.LinecastAll(ourPosition, mousePositionOnScene, physicalObjectsLayerMask);
 
-            Vector2 reverseForce = new Vector2();
+            Vector2 reverseForce = Vector2.zero;
 
             float distance;
             float minDistance = float.PositiveInfinity;
@@ -427,7 +427,7 @@ public class GravityGun : MonoBehaviour {
 
             // The player is pushed toward what was pulled. The sum is scaled by
             // pullReverseForceFactor (5000 * 0.001 = 5) and then capped at pullMaxResultantForce.
-            if (reverseForce != new Vector2()) {
+            if (reverseForce != Vector2.zero) {
                 reverseForce *= pullReverseForceFactor;
                 if (reverseForce.magnitude > pullMaxResultantForce) {
                     reverseForce = reverseForce.normalized * pullMaxResultantForce;

@@ -47,12 +47,12 @@ public class HpScript : MonoBehaviour
     {
         
         // Regenerates regenHP per second, never above maxHP.
-        currentHP =Mathf.Min(currentHP+=(Time.deltaTime*regenHP), maxHP);
+        currentHP = Mathf.Min(currentHP + Time.deltaTime * regenHP, maxHP);
     }
 
     private void Explode(Vector3 position)
     {
-        var i = Instantiate(explosionPrefab, position, Quaternion.Euler(0, 90, 0));
+        Instantiate(explosionPrefab, position, Quaternion.Euler(0, 90, 0));
     }
 
     private void Death()

@@ -155,10 +155,9 @@ public class LittleTurret : MonoBehaviour
         // Alpha rises with the reload, e.g. (0.65 / 1.3)^2 = 0.25, up to about 0.59 when fully
         // reloaded.
         laserSprite.color = new Color(1, 0, 0, Mathf.Pow(reloadProcess / 1.3f, 2));
-        var RaycastV = Vector3.zero;
         RaycastHit2D hit = Physics2D.Linecast(transform.position + orientation * 10, transform.position + orientation * 100000, physicalObjectsLayerMask + playerMask + structuralObjectsMask);
         // A beam that hits nothing runs to the end of the line.
-        RaycastV = hit.collider != null ? new Vector3(hit.point.x, hit.point.y, 0) : transform.position + orientation * 100000;
+        var RaycastV = hit.collider != null ? new Vector3(hit.point.x, hit.point.y, 0) : transform.position + orientation * 100000;
         // Places the beam sprite midway between the turret and the hit point, stretched with the
         // distance.
         laserSight.transform.SetPositionAndRotation((RaycastV + transform.position) / 2, Quaternion.LookRotation(Vector3.forward, orientation));
@@ -184,7 +183,7 @@ public class LittleTurret : MonoBehaviour
                     targetRb.AddForceAtPosition(forceV, hit.point, ForceMode2D.Impulse);
                 }
 
-                var hp = (hit.collider).gameObject.GetComponent<HpScript>();
+                var hp = hit.collider.gameObject.GetComponent<HpScript>();
                 if (hp != null)
                 {
                     hp.TakeDamage(shotDamage);
@@ -194,7 +193,7 @@ public class LittleTurret : MonoBehaviour
                 var bullet = Instantiate(BulletPrefab);
                 bullet.transform.SetPositionAndRotation((RaycastV + transform.position) / 2, Quaternion.LookRotation(Vector3.forward, shotDirection));
                 bullet.transform.localScale = new Vector3(1, (RaycastV - transform.position).magnitude / 7.2f, 1);
-                var sparks = Instantiate(sparksPrefab, RaycastV, Quaternion.identity);
+                Instantiate(sparksPrefab, RaycastV, Quaternion.identity);
 
                 var fire = Instantiate(firePrefab, gunpoint.transform.position, Quaternion.identity);
                 // The muzzle flash lasts 0.05 s.

@@ -32,7 +32,7 @@ public class MissileScript : MonoBehaviour
 
     private void SeekTarget()
     {
-        orientation = (Vector3)gameObject.transform.up;
+        orientation = gameObject.transform.up;
         Vector3 directionToTarget = (target.transform.position - gameObject.transform.position).normalized;
 
         // Sign of the 2D cross product tells which side of the nose the target lies on.
