@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Game;
 
-/// <summary>The rules that the jobs rest on, where a fault would hide.</summary>
+/// <summary>The rules that the features rest on, where a fault would hide.</summary>
 public class RuleTests
 {
 	[Fact]

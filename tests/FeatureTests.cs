@@ -2,8 +2,8 @@ using UnityEngine;
 using Xunit;
 using static Game;
 
-/// <summary>One test a job of the design, through the level that the example builds.</summary>
-public class JobTests
+/// <summary>One test for each feature of the game, through the level that the example builds.</summary>
+public class FeatureTests
 {
 	static readonly Vector2 right = new Vector2(100f, 0f), left = new Vector2(-100f, 0f);
 
