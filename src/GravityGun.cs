@@ -347,10 +347,8 @@ public class GravityGun : MonoBehaviour {
                             // no reverse force is applied.
                             TargetJoint2D newFixateJoint = playerRigidBody.gameObject.AddComponent<TargetJoint2D>();
                             newFixateJoint.autoConfigureTarget = false;
-                            // The anchor is local to the player, so it is mirrored as the hold's is.
-                            Vector2 fixateAnchor = muzzleEndingPosition - playerPosition;
-                            fixateAnchor.x *= player.localScale.x;
-                            newFixateJoint.anchor = fixateAnchor;
+                            // The anchor is local to the player, so a mirrored player mirrors it.
+                            newFixateJoint.anchor = player.InverseTransformPoint(muzzleEndingPosition);
                             newFixateJoint.target = hitResult.point;
                             newFixateJoint.maxForce = pullFixateJointForce;
                             newFixateJoint.dampingRatio = 1.0f;
@@ -370,9 +368,7 @@ public class GravityGun : MonoBehaviour {
 
                             DistanceJoint2D newFixateJoint = playerRigidBody.gameObject.AddComponent<DistanceJoint2D>();
                             newFixateJoint.connectedBody = rigidBody;
-                            Vector2 fixateAnchor = muzzleEndingPosition - playerPosition;
-                            fixateAnchor.x *= player.localScale.x;
-                            newFixateJoint.anchor = fixateAnchor;
+                            newFixateJoint.anchor = player.InverseTransformPoint(muzzleEndingPosition);
                             newFixateJoint.connectedAnchor = rigidBody.transform.InverseTransformPoint(hitResult.point);
                             newFixateJoint.autoConfigureDistance = false;
                             newFixateJoint.distance = 0.0f;
