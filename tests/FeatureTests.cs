@@ -75,8 +75,7 @@ public class FeatureTests
 
 		// On the left the mirrored gun points up-left too.
 		Play(2, new Vector2(-100f, 100f));
-		Transform handsTransform = Hero.transform.Find("Hands");
-		Assert.True(handsTransform.Find("GravityGun").Find("MuzzleEnding").position.y > handsTransform.position.y + 5f);
+		Assert.True(Muzzle.position.y > Hero.transform.Find("Hands").position.y + 5f);
 	}
 
 	[Fact]
@@ -132,8 +131,7 @@ public class FeatureTests
 		Load();
 		Body("Alice").position = new Vector2(-210f, 20f);
 		Play(5, new Vector2(-20f, 40f), 0f, "GravityPull");
-		Vector2 muzzle = Hero.transform.Find("Hands").Find("GravityGun").Find("MuzzleEnding").position;
-		Assert.InRange(muzzle.x - Hero.GetComponent<TargetJoint2D>().target.x, -1f, 1f);
+		Assert.InRange(Muzzle.position.x - Hero.GetComponent<TargetJoint2D>().target.x, -1f, 1f);
 	}
 
 	[Fact]

@@ -14,6 +14,7 @@ static class Game
 	public static float Hp(string name) => Level.Field<float>(Health(name), "currentHP");
 	public static string Clip => Hero.GetComponent<tk2dSpriteAnimator>().CurrentClip.name;
 	public static Vector2 HandsOffset => Hero.transform.Find("Hands").localPosition;
+	public static Transform Muzzle => Hero.transform.Find("Hands").Find("GravityGun").Find("MuzzleEnding");
 	public static int Logged(string entry) => Host.Log.Count(line => line.StartsWith(entry));
 
 	/// <summary>The level, without its missile unless asked for, after one frame.</summary>
